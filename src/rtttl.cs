@@ -157,8 +157,8 @@ namespace RTTTLConverter
 
             // Duration is in thirty-seconds of a whole note, and a whole note at m_bpm lasts four
             // beats, so one unit is 60000/(8*m_bpm) ms. Example: "4" at 63 bpm gives 8 units,
-            // 60*8*1000/2016 = 238 ms.
-            duration = 60 * duration * 1000 / (32 * m_bpm);
+            // 60*8*1000/504 = 952 ms.
+            duration = 60 * duration * 1000 / (8 * m_bpm);
 
             int freq = GetFrequency(note, scale);
             WriteNote(freq, duration);
