@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Text.RegularExpressions;
 
 namespace RTTTLConverter
 {
@@ -181,8 +182,7 @@ namespace RTTTLConverter
 
             string[] items = sections[2].Split(new char[] { ',' });
 
-            // The name is used as it stands, so spaces in it produce a method name that won't
-            // compile.
+            // Characters that can't stand in a method name, such as spaces, are dropped from the name.
             WriteStart(sections[0]);
 
             foreach (string f in items)
@@ -193,7 +193,7 @@ namespace RTTTLConverter
 
         private void WriteStart(string tune)
         {
-            Console.WriteLine("public void Play" + tune + "()");
+            Console.WriteLine("public void Play" + Regex.Replace(tune, @"\W", "") + "()");
             Console.WriteLine("{");
         }
 

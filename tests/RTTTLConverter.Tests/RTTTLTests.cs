@@ -35,6 +35,7 @@ namespace RTTTLConverter.Tests
                 "\tSounds.Tone(false, 1568, 750);",
                 "\tSounds.Tone(false, 0, 1000);",
                 "}" }, Run("Tune:d=4,o=6,b=120:c,8d#,a5,g.,2p,"));
+            Assert.Equal("public void PlaySuperMario2()", Run("Super Mario 2!:d=4,o=6,b=120:c")[0]);
         }
 
         [Fact]
