@@ -60,7 +60,7 @@ namespace RTTTLConverter
 
             // Note numbers count semitones up from A 440 Hz in scale 5, with each step a factor of
             // the twelfth root of two. Example: C (3) gives about 523 Hz.
-            double freq = 440.0 * Math.Pow(1.0594630943590, (double)note);
+            double freq = 440.0 * Math.Pow(1.0594630943590, note);
 
             // Each scale above 5 doubles the frequency, so A in scale 6 is 880 Hz.
             for (int x = 5; x < scale; x++)
